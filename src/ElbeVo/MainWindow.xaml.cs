@@ -181,9 +181,9 @@ namespace ElbeVo
         private void update_countdown_timer()
         {
             TimeSpan time_span = TimeSpan.FromSeconds(countdown_seconds);
-            // The hh specifier shows only the hours part of the TimeSpan (0 to 23), so whole days
-            // are dropped: 25 hours, or 90000 s, shows as 01:00:00.
-            string formatted_time = time_span.ToString(@"hh\:mm\:ss");
+            // The hours are the total hours, at least two digits, so whole days are kept: 25 hours,
+            // or 90000 s, shows as 25:00:00, and 3725 s as 01:02:05.
+            string formatted_time = ((int) time_span.TotalHours).ToString("00") + time_span.ToString(@"\:mm\:ss");
             main_timer_screen.timer_set_time(formatted_time);
             tray_timer_screen.timer_set_time(formatted_time);
         }
