@@ -370,7 +370,7 @@ namespace ElbeVo
 
                 // The placeholder text is captured here as well; the end dialog substitutes its
                 // own message for it below.
-                task_name = task_textbox.Text.ToString();
+                task_name = task_textbox.Text;
 
                 // Collapse
                 collapse_section();
