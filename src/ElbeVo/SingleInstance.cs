@@ -110,8 +110,7 @@ namespace ElbeVo
                 mainWindow.WindowState = WindowState.Normal;
             mainWindow.Show();
 
-            var interopHelper = new WindowInteropHelper(mainWindow);
-            var hWnd = interopHelper.Handle;
+            var hWnd = new WindowInteropHelper(mainWindow).Handle;
 
             if (hWnd != IntPtr.Zero)
             {
